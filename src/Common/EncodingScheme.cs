@@ -1,0 +1,8 @@
+namespace DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities.Common
+{
+    public enum EncodingScheme
+    {
+        TwoBitsPerChannel,
+        Custom
+    }
+}

@@ -1,0 +1,10 @@
+namespace DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities.Common
+{
+    public enum ErrorCode
+    {
+        FileNotValid,
+        ImageIsNotValid,
+        ImageIsTooSmall,
+        EncodingSchemeIsInvalid
+    }
+}
