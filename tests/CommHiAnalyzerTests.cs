@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities.Common;
+using DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities.Examples;
 using Xunit;
 
 namespace DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities.Tests
@@ -37,6 +38,15 @@ namespace DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities.Tests
             AssertFails(ErrorCode.ImageIsTooSmall, WriteImage(4, 1, Argb, 2, 0));
             AssertFails(ErrorCode.EncodingSchemeIsInvalid, WriteImage(3, 1, Argb, 0, 7));
             AssertFails(ErrorCode.EncodingSchemeIsInvalid, WriteImage(3, 1, Argb, 0, 1, Color.FromArgb(3, 3, 1, 0)));
+        }
+
+        [Fact]
+        public void ExampleExitsWithOneOnlyOnCodingException()
+        {
+            var path = WriteImage(3, 1, Argb, 0, 0);
+            Assert.Equal(0, Program.Main(new[] {path}));
+            File.Delete(path);
+            Assert.Equal(1, Program.Main(new[] {path}));
         }
 
         private static void AssertFails(ErrorCode errorCode, string path)
