@@ -63,7 +63,7 @@ namespace DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities
             var encodingScheme = (EncodingScheme) encodingSchemeInt;
             if (encodingScheme == EncodingScheme.Custom)
             {
-                _scheme = RetrieveSchemeFromInputFile(bmp);
+                _scheme = RetrieveSchemeFromInputFile(bmp).Reverse().ToArray();
                 ValidateScheme(_scheme);
             }
             else

@@ -23,10 +23,10 @@ namespace DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities.Tests
         }
 
         [Fact]
-        public void CustomSchemeAppliesCountsToBlueGreenRedAlphaInOrderRead()
+        public void CustomSchemeAppliesEachCountToItsOwnChannel()
         {
             var message = Encoding.UTF8.GetBytes("Hi");
-            var pixels = message.Select(b => Pixel(b, 3, 3, 2, 0)).Prepend(Color.FromArgb(3, 3, 2, 0)).ToArray();
+            var pixels = message.Select(b => Pixel(b, 1, 2, 3, 2)).Prepend(Color.FromArgb(2, 3, 2, 1)).ToArray();
             Assert.Equal(message, Retrieve(WriteImage(3, 2, Argb, message.Length, 1, pixels)));
         }
 
