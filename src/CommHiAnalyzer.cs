@@ -18,10 +18,10 @@ namespace DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities
         {
             ValidateInputFile(inputFile);
             // The bitmap is disposed once the message bytes have been copied out.
-            using (var outputImage = new Bitmap(inputFile))
+            using (var inputImage = new Bitmap(inputFile))
             {
-                Init(outputImage);
-                return RetrieveMessage(outputImage, _messageLength);
+                Init(inputImage);
+                return RetrieveMessage(inputImage, _messageLength);
             }
         }
 
