@@ -89,16 +89,16 @@ namespace DORVINIX.SAT.CommunicationFramework.Fapi.FapiUtilities
 
             // Reading starts HeaderLengthInBytes into the buffer and advances one 4-byte pixel per
             // message byte; no stride correction is made between rows.
-            for (int imgIndex = 0, tmpIndex = HeaderLengthInBytes; imgIndex < length; imgIndex++)
+            for (int messageIndex = 0, bufferIndex = HeaderLengthInBytes; messageIndex < length; messageIndex++)
             {
                 // The locked buffer is laid out blue, green, red, alpha per 32bpp ARGB pixel, so
                 // channel order is read back to front here.
-                var blue = sourceBuffer[tmpIndex];
-                var green = sourceBuffer[tmpIndex + 1];
-                var red = sourceBuffer[tmpIndex + 2];
-                var alpha = sourceBuffer[tmpIndex + 3];
-                _message[imgIndex] = RetrieveByteFromChannel(alpha, red, green, blue);
-                tmpIndex += 4;
+                var blue = sourceBuffer[bufferIndex];
+                var green = sourceBuffer[bufferIndex + 1];
+                var red = sourceBuffer[bufferIndex + 2];
+                var alpha = sourceBuffer[bufferIndex + 3];
+                _message[messageIndex] = RetrieveByteFromChannel(alpha, red, green, blue);
+                bufferIndex += 4;
             }
 
             Unlock(bmp, bmpData);
